@@ -1,0 +1,60 @@
+using APP_FENROTIA_SignalR.ViewModel.Reclamation;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Storage;
+using System;
+using System.Threading.Tasks;
+
+namespace APP_FENROTIA_SignalR.Services.FilePickers
+{
+    
+        public class DocDownloadService
+        {
+            /// <summary>
+            /// An async void method, so callers cannot await it and exceptions are not returned to
+            /// them.
+            /// </summary>
+            public async void OpenFile(FileResult fileResult, ReclamationViewModel viewModel)
+            {
+              
+                // Chooses the branch by file-name extension only, with case ignored, and does not
+                // check the content.
+                if (fileResult.FileName.EndsWith(a.hi.닁뉥(), StringComparison.OrdinalIgnoreCase) ||
+                    fileResult.FileName.EndsWith(a.hi.닁늗(), StringComparison.OrdinalIgnoreCase))
+                {
+                    await OpenImageFileAsync(fileResult, viewModel);
+                }
+                else if (fileResult.FileName.EndsWith(a.hi.닁늌(), StringComparison.OrdinalIgnoreCase) ||
+                    fileResult.FileName.EndsWith(a.hi.닁늷(), StringComparison.OrdinalIgnoreCase))
+                {
+                    OpenPdfFile(fileResult, viewModel);
+                }
+                else
+                {
+                    // Clears any previous preview so that an unsupported file does not leave an
+                    // old image showing.
+                    viewModel.SelectedImage = null;
+                    await viewModel.ShowAlert(a.hi.닁뉑(), a.hi.닁뉽());
+                }
+            }
+
+            private async Task OpenImageFileAsync(FileResult fileResult, ReclamationViewModel ReclamationViewModel)
+            {
+                // The stream is disposed when this method returns, but the image source's factory
+                // still returns that same stream when it is read later.
+                using var stream = await fileResult.OpenReadAsync();
+                
+                ReclamationViewModel.SelectedImage = ImageSource.FromStream(() => stream);
+                ReclamationViewModel.FileName = fileResult.FileName;
+                await ReclamationViewModel.ShowAlert(a.hi.닁늊(), a.hi.닁늈() + fileResult.FileName);
+                
+            }
+            private void OpenPdfFile(FileResult fileResult, ReclamationViewModel ReclamationViewModel)
+            {
+                ReclamationViewModel.SelectedImage = null;
+                ReclamationViewModel.FileName = fileResult.FileName;
+                // Not awaited, so this method ends before the alert is closed.
+                ReclamationViewModel.ShowAlert(a.hi.뉱늎(), a.hi.뉱늝() + fileResult.FileName);
+            }
+        }
+    }
