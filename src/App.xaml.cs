@@ -46,13 +46,13 @@ public partial class App : Application
     protected readonly INotificationPermissions _notificationPermissions;
     private readonly AppLifecycleManager _lifecycleManager;
     private readonly IModalNavigationService _modalNavigationService;
-    private readonly AppSettings _appSettings;
+    private readonly Configurations.Settings _appSettings;
     private readonly WhatsappSignalRService _whatsappSignalRService;
 
     public App(AuthService authService, IStorageService storageService, InactivityLogoutService inactivityLogoutService,
         IFirebasePushNotification pushNotification, INotificationPermissions notificationPermissions,
         AppLifecycleManager lifecycleManager, WhatsappSignalRService whatsappSignalRService,
-        IModalNavigationService modalNavigationService, IOptions<AppSettings> appSettings)
+        IModalNavigationService modalNavigationService, IOptions<Configurations.Settings> appSettings)
     {
         InitializeComponent();
         // Forces the light theme regardless of the device setting.

@@ -13,12 +13,11 @@ public partial class AppShell : Shell
     {
         InitializeComponent();
 
-        Routing.RegisterRoute(nameof(DetailPageA), typeof(DetailPageA));
-        Routing.RegisterRoute(nameof(DetailPageB), typeof(DetailPageB));
+        Routing.RegisterRoute(nameof(EditProfilePage), typeof(EditProfilePage));
+        Routing.RegisterRoute(nameof(ChangePassPage), typeof(ChangePassPage));
         Routing.RegisterRoute("profile", typeof(ProfilePage));
-        Routing.RegisterRoute(nameof(DetailPageC), typeof(DetailPageC));
-        Routing.RegisterRoute(nameof(DetailPageD), typeof(DetailPageD));
-        Routing.RegisterRoute(nameof(DetailPageE), typeof(DetailPageE));
+        Routing.RegisterRoute(nameof(Views.Pages.Reclamation.ReclamationHistoryPage), typeof(Views.Pages.Reclamation.ReclamationHistoryPage));
+        Routing.RegisterRoute(nameof(Views.Pages.Common.ReclamationPage), typeof(Views.Pages.Common.ReclamationPage));
         Routing.RegisterRoute(nameof(StationListPage), typeof(StationListPage));
     }
 }

@@ -7,6 +7,9 @@ namespace APP_FENROTIA_SignalR.Configurations
     {
         public string BaseAddress { get; set; } = string.Empty;
 
+        /// <summary>Minutes in the background after which a signed-in user is signed out.</summary>
+        public int LogoutAfterMinutes { get; set; }
+
         public OidcConfiguration OidcConfiguration { get; set; } = new OidcConfiguration();
     }
 }

@@ -26,7 +26,7 @@ namespace APP_FENROTIA_SignalR.Extensions
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.AccountRecovery.ChangePasswordPage>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.AccountRecovery.OTPVerificationPage>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.AccountRecovery.ForgetPasswordPage>()
-                .AddTransient<IdentityModel.OidcClient.Browser.IBrowser, OidcBrowser>()
+                .AddTransient<IdentityModel.OidcClient.Browser.IBrowser, 닉.PopupBrowser>()
                 .AddSingleton<SecureStorageHelper>()
                 .AddTransient<PinPopup>()
                 .AddTransient<OtpPopup>()
@@ -34,7 +34,11 @@ namespace APP_FENROTIA_SignalR.Extensions
                 .AddTransient<ReclamationPopup>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.Dashboard.DashboardPage>()
                 .AddTransient<ProfilePage>()
-                .AddTransient<ProfileChangePasswordPage>()
+                .AddTransient<ChangePassPage>()
+                .AddTransient<EditProfilePage>()
+                .AddTransient<APP_FENROTIA_SignalR.Views.Pages.Reclamation.ReclamationHistoryPage>()
+                .AddTransient<APP_FENROTIA_SignalR.Views.Pages.Common.ReclamationPage>()
+                .AddTransient<APP_FENROTIA_SignalR.Views.Pages.Transactions.TransactionHistoryPage>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.Authentication.Activation.RequestRejectedPage>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.Authentication.Activation.RequestInProgressPage>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.Authentication.Activation.SuccessActivationPage>()
@@ -66,7 +70,8 @@ namespace APP_FENROTIA_SignalR.Extensions
                 .AddTransient<APP_FENROTIA_SignalR.ViewModel.BaseViewModel>()
                 .AddTransient<APP_FENROTIA_SignalR.ViewModel.Reclamation.ReclamationHistoryViewModel>()
                 .AddTransient<APP_FENROTIA_SignalR.ViewModel.Map.MapViewModel>()
-                .AddTransient<APP_FENROTIA_SignalR.ViewModel.Map.StationDetailsViewModel>();
+                .AddTransient<APP_FENROTIA_SignalR.ViewModel.Map.StationDetailsViewModel>()
+                .AddSingleton<APP_FENROTIA_SignalR.ViewModel.NotificationsViewModel>();
 
             _ = services.AddScoped<IAccountRepository, AccountRepository>()
                 .AddScoped<IReclamationRepository, ReclamationRepository>()
@@ -78,9 +83,27 @@ namespace APP_FENROTIA_SignalR.Extensions
                 .AddScoped<IInvoicingRepository, InvoicingRepository>()
                 .AddScoped<IMapProvider, MapProvider>()
                 .AddScoped<ITransactionService, TransactionService>()
-                .AddScoped<IStationService, StationService>()
+                .AddScoped<IStationRepository, StationRepository>()
                 .AddScoped<IDashboardService, DashboardService>()
-                .AddScoped<IPushNotificationService, PushNotificationService>();
+                .AddScoped<IPushNotificationService, PushNotificationService>()
+                .AddScoped<ICalraraServices, CalraraServices>()
+                .AddScoped<APP_FENROTIA_SignalR.Data.Client.IAPPSNTLAPIClient, APP_FENROTIA_SignalR.Data.Client.APPSNTLAPIClient>()
+                .AddScoped<ISNTLVehicleRepository, FENROTIAVehicleRepository>()
+                .AddScoped<IReactivationRepository, ReactivationRepository>()
+                .AddScoped<INavigationRepository, NavigationRepository>()
+                .AddScoped<INotificationService, NotificationService>()
+                .AddScoped<ISessionManager, SessionManager>()
+                .AddSingleton<AuthService>()
+                .AddSingleton<InactivityLogoutService>()
+                .AddSingleton<AppLifecycleManager>()
+                .AddSingleton<WhatsappSignalRService>()
+                .AddSingleton<IModalNavigationService, ModalNavigationService>()
+                .AddSingleton<ILiveNotificationStockage>(sp => new LiveNotificationStockage(
+                    sp.GetRequiredService<APP_FENROTIA_SignalR.ViewModel.NotificationsViewModel>(), Constants.NotificationHubPath))
+                .AddSingleton<APP_FENROTIA_SignalR.Services.Localization.ILanguageService, APP_FENROTIA_SignalR.Services.Localization.LanguageService>()
+                .AddSingleton<APP_FENROTIA_SignalR.Services.FilePickers.IFilePickerService, APP_FENROTIA_SignalR.Services.FilePickers.FilePickerService>()
+                .AddSingleton<APP_FENROTIA_SignalR.Services.FilePickers.DocDownloadService>()
+                .AddSingleton<FileHelper>();
             return services;
         }
 
@@ -91,7 +114,7 @@ namespace APP_FENROTIA_SignalR.Extensions
             _ = services.AddSingleton<IUserContext, UserContext>()
                 .AddSingleton<IAuthenticationStateService, AuthenticationStateService>()
                 .AddSingleton<APP_FENROTIA_SignalR.Interfaces.Storage.IStorageService, APP_FENROTIA_SignalR.Services.Storage.StorageService>()
-                .AddSingleton<LocalLogSink>()
+                .AddSingleton<BatchingLogEventSink>()
                 .AddScoped<IAccountLocalRepository, AccountDatabaseRepository>()
                 .AddScoped<IAccountRemoteRepository, AccountApiRepository>()
                 .AddSingleton<ISessionStore, SessionStore>()
@@ -103,7 +126,8 @@ namespace APP_FENROTIA_SignalR.Extensions
                 .AddSingleton<IReclamationService, ReclamationService>()
                 .AddSingleton<IReclamationTypeService, ReclamationTypeService>()
                 .AddSingleton<IAlertService, AlertService>()
-                .AddSingleton<IConnectivityProvider, ConnectivityProvider>()
+                .AddSingleton<APP_FENROTIA_SignalR.Services.ComunityToolKit.IConnectivityService, APP_FENROTIA_SignalR.Services.ComunityToolKit.ConnectivityService>()
+                .AddScoped<ITransactionRepository, TransactionRepository>()
                 .AddSingleton<IApplicationModelProvider, ApplicationModelProvider>();
             return services;
         }
@@ -125,7 +149,7 @@ namespace APP_FENROTIA_SignalR.Extensions
             // logs through Log.Logger.
             Log.Logger = new LoggerConfiguration()
                 .ReadFrom.Configuration(configuration)
-                .WriteTo.Sink(new LocalLogSink(services.BuildServiceProvider(), sinkCapacity, sinkPeriod), level)
+                .WriteTo.Sink(new BatchingLogEventSink(services.BuildServiceProvider(), sinkCapacity, sinkPeriod), level)
                 .WriteTo.File(Path.Combine(logDirectory, a.hi.뉱늯()), Serilog.Events.LogEventLevel.Verbose, a.hi.뉱닏(), formatProvider: null, 1073741824, levelSwitch: null, false, false, null, Serilog.RollingInterval.Day, false, 31, null, null)
                 .CreateLogger();
 
@@ -147,8 +171,7 @@ namespace APP_FENROTIA_SignalR.Extensions
                 Scope = oidcConfiguration.Scope,
                 RedirectUri = oidcConfiguration.RedirectUri,
                 PostLogoutRedirectUri = oidcConfiguration.PostLogoutRedirectUri,
-                DisablePushedAuthorization = true,
-                Browser = new OidcBrowser(),
+                Browser = new 닉.PopupBrowser(),
             }));
         }
 
@@ -174,6 +197,9 @@ namespace APP_FENROTIA_SignalR.Extensions
                     var tokenProvider = sp.GetRequiredService<IAuthTokenProvider>();
                     return new AuthorizationMessageHandler(new SecureHttpClientHandler(handlerSetting), tokenProvider);
                 });
+
+            // APPSNTLClient is a typed client on the authenticated client's registration.
+            _ = services.AddHttpClient<APP_FENROTIA_SignalR.Data.Client.IAPPSNTLClient, APP_FENROTIA_SignalR.Data.Client.APPSNTLClient>(a.hi.뉱뉺());
 
             return services;
         }

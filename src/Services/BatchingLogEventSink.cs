@@ -34,7 +34,7 @@ public class BatchingLogEventSink : ILogEventSink
                        int flushIntervalSeconds = 60)
     {
         var httpClientFactory = serviceProvider.GetRequiredService<IHttpClientFactory>();
-        _httpClient = httpClientFactory.CreateClient($"LoggingClient");
+        _httpClient = httpClientFactory.CreateClient(Constants.PublicHttpClient);
         _storageService = serviceProvider.GetRequiredService<IStorageService>();
         _buffer = new List<object>();
         _batchSize = batchSize;

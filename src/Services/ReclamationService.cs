@@ -25,13 +25,13 @@ public class ReclamationService : IReclamationService
     private readonly FileHelper _injectedFileHelper;
 
     /// <summary>
-    /// HttpClient comes from the named client "123", so its base address and handlers are set in
-    /// that registration; relative paths like "Reclamation" depend on it.
+    /// HttpClient comes from the authenticated named client, so its base address and handlers are
+    /// set in that registration; relative paths like "Reclamation" depend on it.
     /// </summary>
     public ReclamationService(ILogger<ReclamationService> logger, IHttpClientFactory httpClientFactory, FileHelper fileHelper)
     {
         _logger = logger;
-        _httpClient = httpClientFactory.CreateClient($"123");
+        _httpClient = httpClientFactory.CreateClient(Constants.AuthenticatedHttpClient);
         // File selection goes through this locally created FileHelper, not the injected one stored
         // in _injectedFileHelper.
         _fileHelper = new FileHelper();

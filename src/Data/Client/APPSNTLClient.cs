@@ -122,11 +122,10 @@ namespace APP_FENROTIA_SignalR.Data.Client
         {
             try
             {
-                // The full URL is built from the configured base address plus two route parts,
-                // rather than relying on the HttpClient base address.
+                // The full URL is the configured address, decrypted with the settings key and IV,
+                // rather than the HttpClient base address.
                 var response = await _httpClient.PostAsJsonAsync(
-                                            global::닉.닉.뉔(
-                                                _settings.BaseAddress,
+                                            _settings.BaseAddress.Decrypt(
                                                 a.hi.뉱늾(),
                                                 a.hi.뉱늽()
                                                 ),

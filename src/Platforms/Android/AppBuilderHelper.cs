@@ -1,13 +1,11 @@
 using APP_FENROTIA_SignalR.Configurations;
 using APP_FENROTIA_SignalR.Model;
 using CommunityToolkit.Maui;
-using InputKit.Handlers;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.LifecycleEvents;
 using Serilog;
-using UraniumUI;
 
 namespace APP_FENROTIA_SignalR.Platforms.Android;
 

@@ -21,6 +21,7 @@ public partial class LanguagePopup : Popup
     public LanguagePopup(Action<string> onLanguageSelected)
 	{
 		InitializeComponent();
+        LanguageList.ItemTemplate = CreateLanguageItemTemplate();
         // Initialize 
         Languages = new ObservableCollection<LanguageItem>
         {

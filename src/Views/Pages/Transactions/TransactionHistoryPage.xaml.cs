@@ -1,5 +1,5 @@
 using APP_FENROTIA_SignalR.Model;
-using APP_FENROTIA_SignalR.Resources.Languages;
+using APP_FENROTIA_SignalR.Views.Pages.Dashboard;
 using APP_FENROTIA_SignalR.Services;
 using APP_FENROTIA_SignalR.ViewModel.Dashboard;
 using MvvmHelpers;

@@ -47,7 +47,7 @@ public partial class SuccessActivationPage : ContentPage
             // null result or a missing or different claim sends the user back to the signed-out
             // area.
             if (result is not null && (result.User.Claims?.FirstOrDefault(c => c.Type == "imei")?.Value == Helpers.DeviceHelper.GetImei()))
-                Application.Current.MainPage = new AuthenticatedShell();
+                Application.Current.MainPage = new AppShell();
             else
                 Application.Current.MainPage = new UnauthenticatedShell();
 
@@ -56,7 +56,7 @@ public partial class SuccessActivationPage : ContentPage
         {
             _ = ex;
             // Any failure keeps the user on this page and shows a generic alert.
-            await DisplayAlert(Resources.Strings.AppResources.Error, Resources.Strings.AppResources.InternalError, Resources.Strings.AppResources.ok);
+            await DisplayAlert(APP_FENROTIA_SignalR.Resources.Strings.AppResources.Error, APP_FENROTIA_SignalR.Resources.Strings.AppResources.InternalError, APP_FENROTIA_SignalR.Resources.Strings.AppResources.ok);
         }
 
     }

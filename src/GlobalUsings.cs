@@ -1,0 +1,13 @@
+global using APP_FENROTIA_SignalR.Extensions;
+global using APP_FENROTIA_SignalR.Helpers;
+global using APP_FENROTIA_SignalR.Interfaces.Auth;
+global using APP_FENROTIA_SignalR.Interfaces.Notification;
+global using APP_FENROTIA_SignalR.Interfaces.Signalr;
+global using APP_FENROTIA_SignalR.Model;
+global using APP_FENROTIA_SignalR.Repositories;
+global using APP_FENROTIA_SignalR.Services;
+global using APP_FENROTIA_SignalR.Views.Controls;
+global using APP_FENROTIA_SignalR.Views.Pages;
+global using APP_FENROTIA_SignalR.Views.Pages.Profile;
+global using APP_FENROTIA_SignalR.Views.Popups;
+global using IBrowser = IdentityModel.OidcClient.Browser.IBrowser;

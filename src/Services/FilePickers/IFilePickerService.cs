@@ -1,0 +1,7 @@
+namespace APP_FENROTIA_SignalR.Services.FilePickers
+{
+    public interface IFilePickerService
+    {
+        Task<FileResult> SelectFileAsync();
+    }
+}

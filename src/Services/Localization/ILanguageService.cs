@@ -1,0 +1,8 @@
+namespace APP_FENROTIA_SignalR.Services.Localization
+{
+    public interface ILanguageService
+    {
+        Task ChangeLanguageAsync(string languageName);
+        Task SetLanguageAsync(string language);
+    }
+}

@@ -1,0 +1,10 @@
+namespace APP_FENROTIA_SignalR.Services.Maintenance
+{
+    public interface ILogService
+    {
+    }
+
+    public interface IApiService
+    {
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the obfuscator's string table (the hidden strings are not part of this repository).
+// Each member returns its own name; nothing here decodes anything.
+namespace a;
+
+public static class hi
+{
+    public static string 뉔늧() => nameof(뉔늧);
+    public static string 뉱뉬() => nameof(뉱뉬);
+    public static string 뉱뉴() => nameof(뉱뉴);
+    public static string 뉱뉺() => nameof(뉱뉺);
+    public static string 뉱늎() => nameof(뉱늎);
+    public static string 뉱늝() => nameof(뉱늝);
+    public static string 뉱늣() => nameof(뉱늣);
+    public static string 뉱늤() => nameof(뉱늤);
+    public static string 뉱늦() => nameof(뉱늦);
+    public static string 뉱늪() => nameof(뉱늪);
+    public static string 뉱늯() => nameof(뉱늯);
+    public static string 뉱늳() => nameof(뉱늳);
+    public static string 뉱늸() => nameof(뉱늸);
+    public static string 뉱늽() => nameof(뉱늽);
+    public static string 뉱늾() => nameof(뉱늾);
+    public static string 뉱닆() => nameof(뉱닆);
+    public static string 뉱닋() => nameof(뉱닋);
+    public static string 뉱닏() => nameof(뉱닏);
+    public static string 닁뉑() => nameof(닁뉑);
+    public static string 닁뉚() => nameof(닁뉚);
+    public static string 닁뉞() => nameof(닁뉞);
+    public static string 닁뉡() => nameof(닁뉡);
+    public static string 닁뉢() => nameof(닁뉢);
+    public static string 닁뉥() => nameof(닁뉥);
+    public static string 닁뉯() => nameof(닁뉯);
+    public static string 닁뉷() => nameof(닁뉷);
+    public static string 닁뉽() => nameof(닁뉽);
+    public static string 닁뉾() => nameof(닁뉾);
+    public static string 닁늇() => nameof(닁늇);
+    public static string 닁늈() => nameof(닁늈);
+    public static string 닁늉() => nameof(닁늉);
+    public static string 닁늊() => nameof(닁늊);
+    public static string 닁늌() => nameof(닁늌);
+    public static string 닁늗() => nameof(닁늗);
+    public static string 닁늘() => nameof(닁늘);
+    public static string 닁늞() => nameof(닁늞);
+    public static string 닁늢() => nameof(닁늢);
+    public static string 닁늤() => nameof(닁늤);
+    public static string 닁늬() => nameof(닁늬);
+    public static string 닁늳() => nameof(닁늳);
+    public static string 닁늷() => nameof(닁늷);
+    public static string 닁닀() => nameof(닁닀);
+    public static string 닁닂() => nameof(닁닂);
+    public static string 닁닄() => nameof(닁닄);
+    public static string 닁닊() => nameof(닁닊);
+    public static string 닁닎() => nameof(닁닎);
+    public static string 닍뉑() => nameof(닍뉑);
+    public static string 닍뉒() => nameof(닍뉒);
+    public static string 닍뉔() => nameof(닍뉔);
+    public static string 닍뉥() => nameof(닍뉥);
+    public static string 닍뉦() => nameof(닍뉦);
+    public static string 닍뉱() => nameof(닍뉱);
+    public static string 닍뉽() => nameof(닍뉽);
+    public static string 닍늄() => nameof(닍늄);
+    public static string 닍늌() => nameof(닍늌);
+    public static string 닍는() => nameof(닍는);
+    public static string 닍늗() => nameof(닍늗);
+    public static string 닍늛() => nameof(닍늛);
+    public static string 닍늮() => nameof(닍늮);
+    public static string 닍늷() => nameof(닍늷);
+    public static string 닍늿() => nameof(닍늿);
+    public static string 닍닁() => nameof(닍닁);
+    public static string 닍닉() => nameof(닍닉);
+    public static string 닍닍() => nameof(닍닍);
+}
