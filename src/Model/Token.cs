@@ -8,7 +8,8 @@ namespace APP_FENROTIA_SignalR.Model
 		public static string Value { get; set; } = string.Empty;
 		public const string Email = "Email";
 		public const string CardNumberError = "CardNumber";
-		public static readonly string KeyClient = a.hi.뉱뉴();
+		/// <summary>The authenticated client: before sign-in it carries the device token, after it the user's.</summary>
+		public static readonly string KeyClient = a.hi.뉱뉺();
 		public const string Json = "application/json";
 		public const string Register = "api/Activation/Register";
 		public const string ValidationError = "{\"type\":\"https://tools.ietf.org/html/rfc9110#section-15.5.1\"";
