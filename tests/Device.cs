@@ -26,11 +26,14 @@ public static class Device
         return Launch();
     }
 
+    /// <summary>The activity of the last launch.</summary>
+    public static MainActivity Activity { get; private set; } = null!;
+
     /// <summary>Starts the installed app again: a new process, the device keeps its storage.</summary>
     public static MainActivity Launch()
     {
         Phone.Run(() => new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate());
-        return Phone.Launch<MainActivity>();
+        return Activity = Phone.Launch<MainActivity>();
     }
 
     public static T Resolve<T>() where T : notnull => MauiApplication.Current!.Services.GetRequiredService<T>();
