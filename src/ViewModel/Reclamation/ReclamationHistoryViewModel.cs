@@ -32,6 +32,8 @@ namespace APP_FENROTIA_SignalR.ViewModel.Reclamation
         {
             if (query.TryGetValue("numeroAutorisation", out var numero))
                 NumeroAutorisation = numero?.ToString();
+            // Shell keeps the query and hands it over again when the user comes back to this page.
+            query.Clear();
         }
 
         [RelayCommand]
