@@ -20,11 +20,12 @@ namespace APP_FENROTIA_SignalR
                 .WithUrl(AppResources.BaseAddress + e)
                 .Build();
 
-            // This handler runs with an empty body on the main thread, so the event is received
-            // but nothing is updated yet.
+            // A notification added on the server (its id and title) goes to the top of the view
+            // model's list, on the main thread.
             _connection.On<string, string>(AppResources.NotificationAddedMethod, new Action<string, string>((s, s1) => {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
+                    _viewModel.AddNotification(s, s1);
                 });
             }));
 
@@ -103,7 +104,7 @@ namespace APP_FENROTIA_SignalR
                 // callers cannot tell it was not sent.
                 if (_connection.State == HubConnectionState.Connected)
                 {
-                    await _connection.InvokeAsync(method, args);
+                    await _connection.InvokeCoreAsync(method, args);
                     Console.WriteLine($"✅ Invocation of {method} with parameters : {string.Join(", ", args)}");
                 }
                 else

@@ -4,8 +4,7 @@ using System.Text.Json;
 namespace APP_FENROTIA_SignalR.Repositories
 {
     /// <summary>
-    /// Holds the session manager and the notifications view model, but neither is used by the
-    /// members shown.
+    /// Deletes the signed-in user's notifications through the notifications view model.
     /// </summary>
     public class NotificationRepository : INotificationRepository
     {
@@ -21,10 +20,12 @@ namespace APP_FENROTIA_SignalR.Repositories
         }
 
         /// <summary>
-        /// Does nothing for any uid, so callers get no deletion and no error.
+        /// Starts the deletion without waiting for it; without a signed-in user nothing is sent.
         /// </summary>
         public void DeleteNotificationAPI(string uid)
         {
+            if (_sessionManager.UserId != null)
+                _ = _notificationsViewModel.DeleteNotificationAsync(uid);
         }
 
     }

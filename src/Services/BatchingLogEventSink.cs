@@ -75,13 +75,15 @@ public class BatchingLogEventSink : ILogEventSink
                 exception = exception?.ToString(),
                 properties = properties
             };
-            // isBatchFull is computed inside the lock; nothing in this method reads it afterwards.
+            // isBatchFull is computed inside the lock; a full batch is sent outside it.
             bool isBatchFull;
             lock (_buffer)
             {
                 _buffer.Add(entry);
                 isBatchFull = _buffer.Count >= _batchSize;
             }
+            if (isBatchFull)
+                await FlushAsync();
         }
         catch (Exception ex)
         {
@@ -126,13 +128,13 @@ public class BatchingLogEventSink : ILogEventSink
     }
 
     /// <summary>
-    /// Runs on a thread-pool thread every flush interval; reads the buffer count only.
+    /// Runs on a thread-pool thread every flush interval and sends what the buffer holds.
     /// </summary>
-    private void OnTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
+    private async void OnTimerElapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
         try
         {
-            var count = _buffer.Count;
+            await FlushAsync();
         }
         catch (Exception ex)
         {
