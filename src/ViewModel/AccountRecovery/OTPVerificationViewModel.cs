@@ -9,7 +9,8 @@ namespace APP_FENROTIA_SignalR.ViewModel.AccountRecovery
     /// <summary>
     /// Checks a four-digit code: a password-recovery code sent by email, or, with Status
     /// Reactivation, the card's code before the device reactivation request is sent. A code can be
-    /// sent again once the countdown has run out.
+    /// sent again once the countdown has run out. A refused code's alert does not hold the command,
+    /// so a corrected code is checked at once.
     /// </summary>
     public partial class OTPVerificationViewModel : BaseViewModel, IQueryAttributable
     {
@@ -59,7 +60,7 @@ namespace APP_FENROTIA_SignalR.ViewModel.AccountRecovery
             if (response.Success)
                 await Shell.Current.GoToAsync($"{nameof(ChangePasswordPage)}?email={Uri.EscapeDataString(Email)}&code={Code}");
             else
-                await ShowAlertMessage(Alert, response.Message, "error", 4000);
+                _ = ShowAlertMessage(Alert, response.Message, "error", 4000);
         }
 
         private async Task ReactivationOtpAsync()
@@ -67,7 +68,7 @@ namespace APP_FENROTIA_SignalR.ViewModel.AccountRecovery
             var validation = await _vehicleRepository.MyVehicleOTPValidationAsync(CardNumber, int.TryParse(Code, out var otp) ? otp : 0);
             if (!validation.Success)
             {
-                await ShowAlertMessage(Alert, validation.Message, "error", 4000);
+                _ = ShowAlertMessage(Alert, validation.Message, "error", 4000);
                 return;
             }
             var response = await _reactivationRepository.SubmitReactivationRequestAsync(new ReactivationRequest
@@ -78,7 +79,7 @@ namespace APP_FENROTIA_SignalR.ViewModel.AccountRecovery
             });
             if (!response.Success)
             {
-                await ShowAlertMessage(Alert, response.Message, "error", 4000);
+                _ = ShowAlertMessage(Alert, response.Message, "error", 4000);
                 return;
             }
             Preferences.Set(AppLocalStorage.RequestInProgress, true);
