@@ -182,6 +182,8 @@ public static class Phone
         page.Handler = new HandlerStandIn(context);
         if (page is not Shell shell) return;
         shell.Navigated += (_, _) => CreateContent(shell);
+        // A tab switch: the shell raises Navigated only once the new tab's page exists.
+        shell.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Shell.CurrentState)) CreateContent(shell); };
         CreateContent(shell);
     }
 

@@ -42,7 +42,7 @@ public partial class StationDetailsPopup : Popup
                 {
                     await Application.Current.MainPage.DisplayAlert(
                         "Erreur",
-                        "Impossible d�ouvrir l�itin�raire. V�rifiez que vous avez une application de cartes install�e.",
+                        "Impossible d’ouvrir l’itinéraire. Vérifiez que vous avez une application de cartes installée.",
                         "OK");
                 }
             }
