@@ -182,6 +182,8 @@ public static class Phone
         page.Handler = new HandlerStandIn(context);
         if (page is not Shell shell) return;
         shell.Navigated += (_, _) => CreateContent(shell);
+        // Shell reports a move to another tab only once that tab's page exists: create it when the state changes.
+        shell.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Shell.CurrentState)) CreateContent(shell); };
         CreateContent(shell);
     }
 
