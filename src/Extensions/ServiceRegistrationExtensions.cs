@@ -127,7 +127,6 @@ namespace APP_FENROTIA_SignalR.Extensions
                 .AddSingleton<IReclamationTypeService, ReclamationTypeService>()
                 .AddSingleton<IAlertService, AlertService>()
                 .AddSingleton<APP_FENROTIA_SignalR.Services.ComunityToolKit.IConnectivityService, APP_FENROTIA_SignalR.Services.ComunityToolKit.ConnectivityService>()
-                .AddScoped<ITransactionRepository, TransactionRepository>()
                 .AddSingleton<IApplicationModelProvider, ApplicationModelProvider>();
             return services;
         }
