@@ -32,6 +32,8 @@ public static class Device
     /// <summary>Starts the installed app again: a new process, the device keeps its storage.</summary>
     public static MainActivity Launch()
     {
+        Phone.Run(() => { foreach (var popup in PopupExtensions.OpenPopups.ToList()) popup.Close(); });
+        (App.IdUsuario, App.NomeUsuario, App.LoginEstaLogado) = (null, null, false);
         Phone.Run(() => new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate());
         return Activity = Phone.Launch<MainActivity>();
     }

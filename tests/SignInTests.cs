@@ -32,7 +32,6 @@ public class SignInTests
     static void Welcome()
     {
         Device.Install();
-        App.LoginEstaLogado = false; // a new process
         Phone.Run(() => Application.Current!.MainPage = new UnauthenticatedShell());
     }
 

@@ -114,8 +114,8 @@ public static class Phone
         return result;
     }
 
-    /// <summary>Runs an async step on the main thread and waits for it to end.</summary>
-    public static void Run(Func<Task> func, int timeoutMs = 20000)
+    /// <summary>Runs an async step on the main thread and waits up to timeoutMs for it to end.</summary>
+    public static void Run(Func<Task> func, int timeoutMs)
     {
         var task = Run(func);
         if (!task.Wait(timeoutMs)) throw new TimeoutException("The step did not end in time.");
