@@ -49,5 +49,5 @@ public static class AppLocalStorage
 
 public static class AppRoutes
 {
-    public const string ReclamationFilteringPathName = "//profile?search=";
+    public const string ReclamationFilteringPathName = "ReclamationHistoryPage?search=";
 }

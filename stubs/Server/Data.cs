@@ -1,3 +1,4 @@
+// Part of the backend stand-in for the app's servers (see BackendStandIn.cs).
 using System.Text.Json;
 using APP_FENROTIA_SignalR;
 using APP_FENROTIA_SignalR.Model;

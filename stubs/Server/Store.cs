@@ -1,3 +1,4 @@
+// Part of the backend stand-in for the app's servers (see BackendStandIn.cs).
 using APP_FENROTIA_SignalR.Model;
 
 /// <summary>The backend stand-in's in-memory state; every member is used under its own lock.</summary>
@@ -71,14 +72,8 @@ public class ActivationRequest
     public ActivationStatus Status { get; set; } = ActivationStatus.Ongoing;
 }
 
-public class Account
+public class Account : UserProfile
 {
-    public int Id { get; set; }
-    public string FirstName { get; set; }
-    public string LastName { get; set; }
-    public string Email { get; set; }
-    public string Phone { get; set; }
-    public string CardNumber { get; set; }
     public string Imei { get; set; }
     public string Password { get; set; }
     public string CardOtp { get; set; }
