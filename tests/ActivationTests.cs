@@ -1,4 +1,3 @@
-using System.Reflection;
 using Android.StandIn;
 using APP_FENROTIA_SignalR.Model;
 using APP_FENROTIA_SignalR.Resources.Strings;
@@ -21,8 +20,7 @@ public class ActivationTests
     static void Click(Element root, string text) =>
         Phone.Run(() => ((IButtonController)root.GetVisualTreeDescendants().OfType<Button>().First(b => b.Text == text)).SendClicked());
 
-    static void Tap(View v) => Phone.Run(() =>
-        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(v.GestureRecognizers[0], [v, null]));
+    static void Tap(View v) => Device.Tap(v);
 
     static WelcomePage Welcome(AuthorizationStatus answer = AuthorizationStatus.Denied)
     {

@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using System.Reflection;
 using Android.Runtime;
 using Android.StandIn;
 using APP_FENROTIA_SignalR.Platforms.Android;
@@ -45,6 +46,10 @@ public static class Device
         Phone.WaitUntil(() => Phone.Screen is T);
         return (T)Phone.Screen!;
     }
+
+    /// <summary>The user taps a view: its tap recognizer raises Tapped as the platform does.</summary>
+    public static void Tap(View view) => Phone.Run(() => typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.NonPublic | BindingFlags.Instance)!
+        .Invoke(view.GestureRecognizers.OfType<TapGestureRecognizer>().Single(), [view, null]));
 
     public static void GoTo(string route) => Phone.Run(() => Shell.Current.GoToAsync(route));
 

@@ -185,7 +185,7 @@ public class NotificationTests
 
         Phone.Run(() => shown = PopupManager.ShowAsync(popup = new LanguagePopup(chosen.Add)));
         var grid = (Grid)popup.Content;
-        Phone.Run(() => typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(grid.GestureRecognizers[0], [grid, null]));
+        Device.Tap(grid);
         Assert.True(shown.IsCompleted);
         Assert.Single(chosen);
 

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Android.StandIn;
 using APP_FENROTIA_SignalR.Resources.Strings;
 using APP_FENROTIA_SignalR.Services;
@@ -24,13 +23,7 @@ public class ProfileTests
     }
 
     /// <summary>The user taps a row: its recognizer raises Tapped as the platform does.</summary>
-    static void Tap(Page page, string row)
-    {
-        var view = page.FindByName<View>(row);
-        var recognizer = view.GestureRecognizers.OfType<TapGestureRecognizer>().Single();
-        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic)!
-            .Invoke(recognizer, [view, null]);
-    }
+    static void Tap(Page page, string row) => Device.Tap(page.FindByName<View>(row));
 
     /// <summary>Fills the form's entries in order, presses its button and waits for the alert it shows.</summary>
     static string Submit(Page page, params string[] values)

@@ -1,4 +1,3 @@
-using System.Reflection;
 using Android.StandIn;
 using APP_FENROTIA_SignalR.Data.Client;
 using APP_FENROTIA_SignalR.Model;
@@ -29,8 +28,7 @@ public class TransactionTests
 
     static T[] Find<T>(Element root) => Phone.Run(() => root.GetVisualTreeDescendants().OfType<T>().ToArray());
 
-    static void Tap(View view) => Phone.Run(() => typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.NonPublic | BindingFlags.Instance)!
-        .Invoke(view.GestureRecognizers.OfType<TapGestureRecognizer>().Single(), [view, null]));
+    static void Tap(View view) => Device.Tap(view);
 
     static Popup ShowDetails(DashboardViewModel vm, int index)
     {
