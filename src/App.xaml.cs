@@ -240,9 +240,8 @@ public partial class App : Application
                 });
                 return false;
             });
-            // Flushes and closes the static Serilog logger after every logout attempt, whether or
-            // not the logout succeeded.
-            Log.CloseAndFlush();
+            // The app goes on after a logout, so the static Serilog logger stays open; the batching
+            // sink sends what it holds on its tick.
         }
     }
     #endregion

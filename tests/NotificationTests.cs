@@ -131,7 +131,6 @@ public class NotificationTests
         var service = Device.Resolve<IConnectivityService>();
         var events = 0;
         service.ConnectivityChanged += (_, _) => events++;
-        service.Subscribe();
         Phone.NetworkAccess = NetworkAccess.None;
         Phone.NetworkAccess = NetworkAccess.Local;
         Phone.NetworkAccess = NetworkAccess.Internet;

@@ -132,5 +132,9 @@ public class ProfileTests
         Device.WaitForScreen<WelcomePage>();
         Assert.Empty(PopupExtensions.OpenPopups);
         Assert.True(SignedOut());
+
+        // The app goes on after the logout: its logs still reach the server.
+        for (int i = 0; i < 10; i++) Serilog.Log.Information("after logout {N}", i);
+        Phone.WaitUntil(() => BackendStandIn.State.LogBatches.Any(b => b.Contains("after logout 0")));
     }
 }

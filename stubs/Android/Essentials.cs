@@ -52,6 +52,8 @@ sealed class ConnectivityStandIn : IConnectivity
     public NetworkAccess NetworkAccess => Phone.NetworkAccess;
     public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged;
     internal void Raise(ConnectivityChangedEventArgs args) => ConnectivityChanged?.Invoke(this, args);
+    /// <summary>A new process: no app listens to the network yet.</summary>
+    internal void NewProcess() => ConnectivityChanged = null;
 }
 
 sealed class GeolocationStandIn : IGeolocation

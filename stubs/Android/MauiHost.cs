@@ -18,6 +18,7 @@ namespace Microsoft.Maui
         public virtual void OnCreate()
         {
             Phone.AppVersion = GetType().Assembly.GetName().Version ?? new Version(1, 0);
+            ConnectivityStandIn.Instance.NewProcess();
             Current = this;
             IPlatformApplication.Current = this;
             Services = CreateMauiApp().Services;

@@ -1,4 +1,5 @@
 using APP_FENROTIA_SignalR.Configurations;
+using APP_FENROTIA_SignalR.Services.ComunityToolKit;
 using CommunityToolkit.Maui;
 using Microsoft.Extensions.Configuration;
 using Plugin.FirebasePushNotifications;
@@ -32,6 +33,9 @@ public static partial class AppBuilderHelper
             .AddHttpClients(builder.Configuration)
             .AddLoggingConfiguration(builder.Configuration);
 
-        return builder.Build();
+        var app = builder.Build();
+        // Connectivity alerts are shown from the start, on any page.
+        app.Services.GetRequiredService<IConnectivityService>().Subscribe();
+        return app;
     }
 }
