@@ -17,7 +17,7 @@ public class ActivationTests
 {
     static T Find<T>(Element root) => Phone.Run(() => root.GetVisualTreeDescendants().OfType<T>().First());
 
-    static void Click(Element root, string text) =>
+    internal static void Click(Element root, string text) =>
         Phone.Run(() => ((IButtonController)root.GetVisualTreeDescendants().OfType<Button>().First(b => b.Text == text)).SendClicked());
 
     static void Tap(View v) => Device.Tap(v);
@@ -31,7 +31,7 @@ public class ActivationTests
         return Device.WaitForScreen<WelcomePage>();
     }
 
-    static ActivationPage Form(params string[] values)
+    internal static ActivationPage Form(params string[] values)
     {
         Click(Welcome(), AppResources.create);
         var page = Device.WaitForScreen<ActivationPage>();
@@ -39,7 +39,7 @@ public class ActivationTests
         return page;
     }
 
-    static readonly string[] Sara = ["sara", "alami", "sara@fenrotia.ma", "0600000000", "4000123412341234", "12345-A-6"];
+    internal static readonly string[] Sara = ["sara", "alami", "sara@fenrotia.ma", "0600000000", "4000123412341234", "12345-A-6"];
 
     static string[] Errors(Page page) => Phone.Run(() =>
         ((IEnumerable<ErrorModel>)Find<CollectionView>(page).ItemsSource!).Select(e => e.ErrorMessage).ToArray());
@@ -65,6 +65,7 @@ public class ActivationTests
     {
         Click(Form(Sara), AppResources.Send);
         Device.WaitForScreen<RequestInProgressPage>();
+        Assert.DoesNotContain(Phone.Run(() => Shell.Current.Navigation.NavigationStack), p => p is ActivationPage);
         var request = Assert.Single(BackendStandIn.State.Requests);
         Assert.Equal(("Sara", "Alami", Phone.AndroidId, "12345-A-6"), (request.Name, request.LastName, request.DeviceToken, request.Immatriculation));
         Assert.True(Prefs.Get(AppLocalStorage.RequestInProgress, false));

@@ -161,40 +161,43 @@ public class SignInTests
         Assert.NotEqual("New-pass-1", account.Password);
     }
 
-    static OTPVerificationPage Reactivation(Account account)
-    {
-        Device.GoTo($"{nameof(OTPVerificationPage)}?status=Reactivation&cardNumber={account.CardNumber}");
-        return Device.WaitForScreen<OTPVerificationPage>();
-    }
-
     [Fact]
-    public void ACardsCodeSendsTheReactivationRequestOfThisDevice()
+    public void ACardOfAnotherDeviceIsReactivatedWithItsCode_TheApprovedDeviceSignsIn()
     {
-        Welcome();
-        var account = Device.ApprovedAccount("old-phone");
-        TypeCode(Reactivation(account), account.CardOtp);
-        Device.WaitForScreen<RequestInProgressPage>();
-        var request = State.Requests.Last();
-        Assert.True(request.Reactivation && request.DeviceToken == Phone.AndroidId && request.CardNumber == account.CardNumber);
-        Assert.True(Preferences.Get(AppLocalStorage.RequestInProgress, false));
-    }
-
-    [Fact]
-    public void ReactivationRefusesShortOrWrongCodes_ResendGivesTheCardANewCode()
-    {
-        Welcome();
-        var account = Device.ApprovedAccount(Phone.AndroidId!);
-        var otp = Reactivation(account);
-        var (first, requests) = (account.CardOtp, State.Requests.Count);
-        TypeCode(otp, "0123");
-        AlertShows(otp, AppResources.InvalidRequest);
+        var form = ActivationTests.Form(ActivationTests.Sara);
+        var account = Device.ApprovedAccount("old-phone", "first@fenrotia.ma", ActivationTests.Sara[4]);
+        ActivationTests.Click(form, AppResources.Send);
+        var otp = Device.WaitForScreen<OTPVerificationPage>();
+        var first = account.CardOtp;
         TypeCode(otp, first == "1000" ? "1001" : "1000");
         AlertShows(otp, AppResources.CodeInvalid);
-        Assert.Equal(requests, State.Requests.Count);
-
         Phone.Run(() => ((OTPVerificationViewModel)otp.BindingContext).ResendCodeCommand.ExecuteAsync(null));
         AlertShows(otp, AppResources.OtpResent);
         Assert.NotEqual(first, account.CardOtp);
+        Assert.Single(State.Requests);
+
+        TypeCode(otp, account.CardOtp);
+        Device.WaitForScreen<RequestInProgressPage>();
+        var request = State.Requests.Last();
+        Assert.True(request.Reactivation && request.DeviceToken == Phone.AndroidId && request.CardNumber == account.CardNumber);
+        State.Approve(request.Id);
+        Device.Launch();
+        Press(Device.WaitForScreen<SuccessActivationPage>(), AppResources.LoginHereText);
+        Device.Browse(account.Email, account.Password);
+        Device.WaitForScreen<DashboardPage>();
+        Assert.Equal(account.Id.ToString(), App.IdUsuario);
+    }
+
+    [Fact]
+    public void ReactivationRefusesShortCodesBeforeAnyRequest()
+    {
+        Welcome();
+        var account = Device.ApprovedAccount(Phone.AndroidId!);
+        Device.GoTo($"{nameof(OTPVerificationPage)}?status=Reactivation&cardNumber={account.CardNumber}");
+        var otp = Device.WaitForScreen<OTPVerificationPage>();
+        TypeCode(otp, "0123");
+        AlertShows(otp, AppResources.InvalidRequest);
+        Assert.Single(State.Requests);
     }
 
     [Fact]

@@ -83,7 +83,11 @@ public static partial class BackendStandIn
                     return Results.ValidationProblem(new Dictionary<string, string[]> { [Token.Email] = ["The email is already used."] });
                 if (active.Any(r => r.CardNumber == card && r.DeviceToken != Field("deviceToken")) ||
                     State.Accounts.Any(a => a.CardNumber == card && a.Imei != Field("deviceToken")))
+                {
+                    // The refused device may reactivate the card: a code can be sent for it.
+                    State.LinkedCardRefusals[Field("deviceToken")] = card;
                     return Results.ValidationProblem(new Dictionary<string, string[]> { [Token.CardNumberError] = ["The card is linked to another device."] });
+                }
                 var request = new ActivationRequest
                 {
                     Id = State.NewId(), Name = Field("name"), LastName = Field("lastName"), Email = Field("email"), Phone = Field("phone"),
@@ -185,13 +189,14 @@ public static partial class BackendStandIn
 
     static void MapVehicle(WebApplication app)
     {
-        // A new code for the card of the account (or request) of this device; the holder reads it at GET /admin/cards/{card}/otp.
+        // A new code for the card of the account (or request, or refused linked-card request) of this device; the holder reads it at GET /admin/cards/{card}/otp.
         app.MapPost("/" + Constants.ResendOtpEndpoint, (JsonElement body) =>
         {
             var imei = body.GetProperty("Imei").GetString();
             lock (State.Lock)
             {
-                var card = State.Accounts.FirstOrDefault(a => a.Imei == imei)?.CardNumber ?? State.Requests.LastOrDefault(r => r.DeviceToken == imei)?.CardNumber;
+                var card = State.Accounts.FirstOrDefault(a => a.Imei == imei)?.CardNumber ?? State.Requests.LastOrDefault(r => r.DeviceToken == imei)?.CardNumber
+                    ?? State.LinkedCardRefusals.GetValueOrDefault(imei ?? "");
                 var account = State.Accounts.FirstOrDefault(a => a.CardNumber == card);
                 if (account == null) return Results.NotFound();
                 account.CardOtp = Store.NewCode();

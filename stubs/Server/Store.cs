@@ -12,6 +12,8 @@ public class Store
     public Dictionary<string, int> AccessTokens = new();
     public Dictionary<string, AuthorizationCode> Codes = new();
     public Dictionary<string, string> ResetCodes = new(StringComparer.OrdinalIgnoreCase);
+    /// <summary>Devices the register route refused for a card linked to another device, with that card.</summary>
+    public Dictionary<string, string> LinkedCardRefusals = new();
     public Dictionary<int, string> AccessCodes = new();
     public List<StationDto> Stations = new();
     public List<(int AccountId, Transaction Transaction)> Transactions = new();

@@ -1,5 +1,6 @@
 using APP_FENROTIA_SignalR.Interfaces.Storage;
 using APP_FENROTIA_SignalR.Resources.Strings;
+using APP_FENROTIA_SignalR.Views.Pages.AccountRecovery;
 using APP_FENROTIA_SignalR.Views.Pages.Authentication.Activation;
 using CommunityToolkit.Mvvm.Input;
 
@@ -25,11 +26,15 @@ namespace APP_FENROTIA_SignalR.ViewModel.Authentication
                 if (!response.Success)
                 {
                     ShowErrors(response.Message);
+                    // A card linked to another device: its holder reactivates this one with the card's code.
+                    if (response.Message == AppResources.deviceAlreadyLinked)
+                        await Shell.Current.GoToAsync($"{nameof(OTPVerificationPage)}?status={ReactivationStatus.Reactivation}&cardNumber={Model.CardNumber}");
                     return;
                 }
                 ShowErrors();
                 storageService.SavePreference(AppLocalStorage.RequestInProgress, true);
-                await Shell.Current.GoToAsync(nameof(RequestInProgressPage));
+                // The status page takes the sent form's place.
+                await Shell.Current.GoToAsync($"../{nameof(RequestInProgressPage)}");
             }
             finally
             {
