@@ -43,8 +43,6 @@ public static class AppLocalStorage
     public const string RequestInProgress = "RequestInProgress";
     public const string AppBlocked = "AppBlocked";
     public const string AccessToken = "access_token";
-    public const string IdentityToken = "id_token";
-    public const string AndroidDeviceId = "android_device_id";
 }
 
 public static class AppRoutes

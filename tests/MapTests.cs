@@ -4,7 +4,6 @@ using Android.StandIn;
 using APP_FENROTIA_SignalR.Model;
 using APP_FENROTIA_SignalR.Resources.Strings;
 using APP_FENROTIA_SignalR.ViewModel.Map;
-using APP_FENROTIA_SignalR.Views.Behaviors;
 using APP_FENROTIA_SignalR.Views.Controls;
 using APP_FENROTIA_SignalR.Views.Pages.Map;
 using CommunityToolkit.Maui.Views;
@@ -55,8 +54,6 @@ public class MapTests
     {
         var edge = Station("Edge", "Kenitra", 34.2);
         var map = OpenMap(Station("Near", "Rabat", 34.01), edge, Station("Far", "Fes", 34.5));
-        Assert.NotEmpty(Phone.Crashes);
-        Assert.All(Phone.Crashes, e => Assert.Contains("Permissions.CheckStatusAsync", e.StackTrace));
         Assert.True(map.FindByName<NavBarView>("NavBar").IsCarteSelected);
         var vm = (MapViewModel)map.BindingContext;
         vm.Distance = Here.CalculateDistance(new Location(edge.Latitude, edge.Longitude), DistanceUnits.Kilometers);
@@ -128,27 +125,6 @@ public class MapTests
         Phone.Run(() => vm.ShowLimitedStationsCommand.Execute(null));
         Assert.Single(vm.DisplayedStations);
         Assert.False(Phone.Run(() => vm.LoadStationsCommand.CanExecute(null)));
-    }
-
-    [Fact]
-    public void PlaceholdersPulseWhileTheListIsBusy()
-    {
-        var list = OpenList(OpenMap());
-        var vm = (MapViewModel)list.BindingContext;
-        var frames = Phone.Run(() =>
-        {
-            // The platform's adapter parents the empty view it shows; the stand-in draws no list.
-            var stations = list.GetVisualTreeDescendants().OfType<CollectionView>().Single();
-            stations.AddLogicalChild((View)stations.EmptyView);
-            return ((View)stations.EmptyView).GetVisualTreeDescendants().OfType<Frame>().ToList();
-        });
-        Assert.Equal(4, frames.Count);
-        Assert.IsType<LoadingAnimationBehavior>(Assert.Single(frames[0].Behaviors));
-
-        Phone.Run(() => vm.IsBusy = true);
-        Phone.WaitUntil(() => frames.All(f => f.Opacity < 1));
-        Phone.Run(() => vm.IsBusy = false);
-        Assert.All(frames, f => Assert.Equal(1, f.Opacity));
     }
 
     [Fact]

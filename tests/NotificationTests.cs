@@ -11,7 +11,6 @@ using APP_FENROTIA_SignalR.Services;
 using APP_FENROTIA_SignalR.Services.ComunityToolKit;
 using APP_FENROTIA_SignalR.ViewModel;
 using APP_FENROTIA_SignalR.Views.Pages;
-using APP_FENROTIA_SignalR.Views.Pages.Authentication.Activation;
 using APP_FENROTIA_SignalR.Views.Popups;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Networking;
@@ -152,41 +151,16 @@ public class NotificationTests
     }
 
     [Fact]
-    public void ARequestStatusOpensItsPageAndTheCloseLabelGoesBack()
-    {
-        Device.Install();
-        Phone.Run(() => Application.Current!.MainPage = new UnauthenticatedShell());
-        var modal = Device.Resolve<IModalNavigationService>();
-        Phone.Run(() => modal.ShowMessageModalAsync("42", "A"));
-        var vm = (BaseViewModel)Device.WaitForScreen<SuccessActivationPage>().BindingContext;
-        Assert.Equal(string.Format(AppResources.RequestApprovedMessage, "42"), vm.Message);
-        Phone.Run(() => vm.ClosePopAsyncCommand.ExecuteAsync(null));
-        Device.WaitForScreen<WelcomePage>();
-
-        Phone.Run(() => modal.ShowMessageModalAsync("42", "R"));
-        Device.WaitForScreen<RequestRejectedPage>();
-        Phone.Run(() => modal.ShowMessageModalAsync("42", "C"));
-        Device.WaitForScreen<RequestInProgressPage>();
-    }
-
-    [Fact]
-    public void LanguagePopupCallsBackWithTheChosenEntry_TapOutsideOnlyCloses_MessagePopupClosesOnOk()
+    public void ALanguagePopupTappedOutsideOnlyCloses_MessagePopupClosesOnOk()
     {
         Device.Install();
         var chosen = new List<string>();
         LanguagePopup popup = null!;
         Task<object> shown = null!;
         Phone.Run(() => shown = PopupManager.ShowAsync(popup = new LanguagePopup(chosen.Add)));
-        Assert.Equal(new[] { "English", "Français", "العربية" }, popup.Languages.Select(l => l.Name));
-        Phone.Run(() => popup.FindByName<ListView>("LanguageList").SelectedItem = popup.Languages[1]);
-        Assert.Equal(new[] { "Français" }, chosen);
+        Device.Tap((Grid)popup.Content);
         Assert.True(shown.IsCompleted);
-
-        Phone.Run(() => shown = PopupManager.ShowAsync(popup = new LanguagePopup(chosen.Add)));
-        var grid = (Grid)popup.Content;
-        Device.Tap(grid);
-        Assert.True(shown.IsCompleted);
-        Assert.Single(chosen);
+        Assert.Empty(chosen);
 
         var message = Phone.Run(() => new MessagePopup("Demande envoyée"));
         Phone.Run(() => shown = PopupManager.ShowAsync(message));

@@ -36,7 +36,7 @@ public class ProfileTests
             ((IButtonController)page.GetVisualTreeDescendants().OfType<Button>().Single()).SendClicked();
         });
         Phone.WaitUntil(() => alert.IsVisible);
-        return Phone.Run(() => alert.Text);
+        return Phone.Run(() => ((Label)alert.Content).Text);
     }
 
     static bool SignedOut() => !App.LoginEstaLogado && App.IdUsuario == null &&

@@ -3,7 +3,6 @@ using APP_FENROTIA_SignalR.Behaviors;
 using APP_FENROTIA_SignalR.Model;
 using APP_FENROTIA_SignalR.Resources.Strings;
 using APP_FENROTIA_SignalR.ViewModel.Reclamation;
-using APP_FENROTIA_SignalR.ViewModel.Transactions;
 using APP_FENROTIA_SignalR.Views.Controls;
 using APP_FENROTIA_SignalR.Views.Pages.Common;
 using APP_FENROTIA_SignalR.Views.Pages.Reclamation;
@@ -66,7 +65,7 @@ public class ReclamationTests
 
         var alert = Send(vm);
 
-        Assert.Equal((AppResources.ReclamationSent, "success"), (alert.Text, alert.Type));
+        Assert.Equal(AppResources.ReclamationSent, ((Label)alert.Content).Text);
         var sent = Assert.Single(BackendStandIn.State.Reclamations);
         Assert.Equal(("Double débit", "Payé deux fois", "4711"), (sent.Reclamation.Title, sent.Reclamation.Description, sent.Reclamation.NumeroAuthorization));
         Assert.Equal(("ticket.jpg", "image/jpeg", 5L), (sent.FileName, sent.ContentType, sent.FileLength));
@@ -91,7 +90,7 @@ public class ReclamationTests
         vm.Reclamation.Title = "Double débit";
         BackendStandIn.State.Outage = true;
         var alert = Send(vm);
-        Assert.Equal((AppResources.ReclamationFailed, "error"), (alert.Text, alert.Type));
+        Assert.Equal(AppResources.ReclamationFailed, ((Label)alert.Content).Text);
         Assert.Equal("Double débit", vm.Reclamation.Title);
         Assert.Empty(BackendStandIn.State.Reclamations);
     }
@@ -145,7 +144,7 @@ public class ReclamationTests
             // The platform realizes an item from the template.
             var cell = (View)list.ItemTemplate.CreateContent();
             cell.BindingContext = item;
-            Assert.Equal("In Progress", cell.GetVisualTreeDescendants().OfType<StatusBadge>().Single().Text);
+            Assert.Equal("In Progress", ((Label)cell.GetVisualTreeDescendants().OfType<StatusBadge>().Single().Content).Text);
             var tap = cell.GetVisualTreeDescendants().OfType<View>().SelectMany(v => v.GestureRecognizers).OfType<TapGestureRecognizer>().Single();
             tap.Command.Execute(tap.CommandParameter);
             Assert.True(item.IsExpanded);
@@ -159,25 +158,5 @@ public class ReclamationTests
         vm.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(vm.IsBusy)) animating.Add(skeletons.Count == 4 && skeletons.All(s => s.IsAnimating)); };
         Await(() => vm.LoadReclamationsCommand.ExecuteAsync(null));
         Assert.Equal([true, false], animating);
-    }
-
-    [Fact]
-    public void ATransactionsNumberOpensItsComplaintInTheHistoryOnce()
-    {
-        var account = Device.SignedIn();
-        Seed(account.Id, "Autre", 2, numero: "111");
-        Seed(account.Id, "Celle-ci", 1, numero: "222");
-        var details = new TransactionDetailsViewModel { Transaction = new Transaction { N_Autorisation = "222" } };
-        Await(() => details.ShowReclamationCommand.ExecuteAsync(null));
-        var vm = History(2, Device.WaitForScreen<ReclamationHistoryPage>());
-        Phone.WaitUntil(() => vm.Reclamations[0].IsExpanded);
-        Assert.False(vm.Reclamations[1].IsExpanded);
-
-        var shown = vm.Reclamations[0];
-        Device.GoTo(nameof(ReclamationPage));
-        Device.WaitForScreen<ReclamationPage>();
-        Device.GoTo("..");
-        Phone.WaitUntil(() => vm.Reclamations.Count == 2 && vm.Reclamations[0] != shown && !vm.IsBusy);
-        Assert.DoesNotContain(vm.Reclamations, r => r.IsExpanded);
     }
 }

@@ -57,7 +57,7 @@ public class SignInTests
     }
 
     static void AlertShows(Page page, string text) =>
-        Phone.WaitUntil(() => page.FindByName<Views.Controls.Alert>("AlertControl") is { IsVisible: true } alert && alert.Text == text);
+        Phone.WaitUntil(() => page.FindByName<Views.Controls.Alert>("AlertControl") is { IsVisible: true, Content: Label { Text: var shown } } && shown == text);
 
     static LoginViewModel LoginModel()
     {

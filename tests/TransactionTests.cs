@@ -2,7 +2,9 @@ using Android.StandIn;
 using APP_FENROTIA_SignalR.Data.Client;
 using APP_FENROTIA_SignalR.Model;
 using APP_FENROTIA_SignalR.ViewModel.Dashboard;
+using APP_FENROTIA_SignalR.ViewModel.Reclamation;
 using APP_FENROTIA_SignalR.Views.Controls;
+using APP_FENROTIA_SignalR.Views.Pages.Common;
 using APP_FENROTIA_SignalR.Views.Pages.Dashboard;
 using APP_FENROTIA_SignalR.Views.Pages.Reclamation;
 using APP_FENROTIA_SignalR.Views.Pages.Transactions;
@@ -100,13 +102,13 @@ public class TransactionTests
 
         var popup = ShowDetails(vm, 1);
         Assert.Subset(Find<Label>(popup).Select(l => l.Text).ToHashSet(), new HashSet<string> { "A1", "Afriquia", "Station Casablanca", "Casablanca", 250.5m.ToString("N2") + " DH" });
-        Assert.Equal("Approuvée", Find<TransactionStatusBadge>(popup).Single().Text);
+        Assert.Equal("Approuvée", ((Label)Find<TransactionStatusBadge>(popup).Single().Content).Text);
         Assert.False(Phone.Run(() => Find<Button>(popup).Single().IsVisible));
         Tap(Find<Label>(popup).First());
         Assert.DoesNotContain(popup, PopupExtensions.OpenPopups);
 
         popup = ShowDetails(vm, 0);
-        Assert.Equal("Annulée", Find<TransactionStatusBadge>(popup).Single().Text);
+        Assert.Equal("Annulée", ((Label)Find<TransactionStatusBadge>(popup).Single().Content).Text);
         Phone.Run(() => popup.Close());
     }
 
@@ -116,14 +118,24 @@ public class TransactionTests
         var account = Device.SignedIn();
         BackendStandIn.State.Transactions.Add((account.Id, Tx("A1", "Afriquia", "Casablanca", 2)));
         BackendStandIn.State.Reclamations.Add(new(account.Id, new ReclamationModel { Id = 7, NumeroAuthorization = "A1", Status = ReclamationStatus.Open }, null, null, 0));
+        BackendStandIn.State.Reclamations.Add(new(account.Id, new ReclamationModel { Id = 8, NumeroAuthorization = "Z9", Status = ReclamationStatus.Closed }, null, null, 0));
         var (page, vm) = OpenTab(1);
 
         var popup = ShowDetails(vm, 0);
         var button = Find<Button>(popup).Single();
         Assert.True(Phone.Run(() => button.IsVisible));
         Phone.Run(() => ((IButtonController)button).SendClicked());
-        Device.WaitForScreen<ReclamationHistoryPage>();
+        var history = (ReclamationHistoryViewModel)Device.WaitForScreen<ReclamationHistoryPage>().BindingContext;
         Assert.DoesNotContain(popup, PopupExtensions.OpenPopups);
+        Phone.WaitUntil(() => history.Reclamations.Count == 2 && history.Reclamations.SingleOrDefault(r => r.IsExpanded)?.Id == 7);
+
+        // The number opens its complaint once: back from another page, the reloaded history has none open.
+        var shown = history.Reclamations[0];
+        Device.GoTo(nameof(ReclamationPage));
+        Device.WaitForScreen<ReclamationPage>();
+        Device.GoTo("..");
+        Phone.WaitUntil(() => history.Reclamations.Count == 2 && history.Reclamations[0] != shown && !history.IsBusy);
+        Assert.DoesNotContain(history.Reclamations, r => r.IsExpanded);
 
         Device.GoTo("//transaction");
         var notice = page.FindByName<Frame>("ReclamationFrame");

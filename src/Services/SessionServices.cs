@@ -22,7 +22,6 @@ public class SessionManager(IStorageService storageService) : ISessionManager
     public async Task SaveAsync(LoginResult result)
     {
         await storageService.SaveSecureDataAsync(AppLocalStorage.AccessToken, result.AccessToken);
-        await storageService.SaveSecureDataAsync(AppLocalStorage.IdentityToken, result.IdentityToken);
         App.IdUsuario = result.User.FindFirst("sub")?.Value;
         App.NomeUsuario = result.User.FindFirst("name")?.Value;
         App.LoginEstaLogado = true;
@@ -31,7 +30,6 @@ public class SessionManager(IStorageService storageService) : ISessionManager
     public async Task ClearAsync()
     {
         await storageService.RemoveSecureDataAsync(AppLocalStorage.AccessToken);
-        await storageService.RemoveSecureDataAsync(AppLocalStorage.IdentityToken);
         App.IdUsuario = null;
         App.NomeUsuario = null;
         App.LoginEstaLogado = false;
@@ -122,7 +120,6 @@ public class AuthService(IStorageService storageService)
     {
         if (flagFirstTime != AppLocalStorage.UsuarioLogadoFirstTime_Default) return;
         await storageService.RemoveSecureDataAsync(AppLocalStorage.AccessToken);
-        await storageService.RemoveSecureDataAsync(AppLocalStorage.IdentityToken);
         storageService.SavePreference(AppLocalStorage.UsuarioLogadoFirstTime, "false");
     }
 }

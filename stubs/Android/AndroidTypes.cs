@@ -4,7 +4,7 @@ using Android.StandIn;
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 }
 
 namespace Android.Content.PM
@@ -16,14 +16,14 @@ namespace Android.Content.PM
         SmallestScreenSize = 0x800, Density = 0x1000,
     }
 
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { SingleTop = 1 }
 }
 
 namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { M = 23, Tiramisu = 33, UpsideDownCake = 34 }
+    public enum BuildVersionCodes { }
 
     public static class Build
     {
@@ -107,9 +107,9 @@ namespace Android.App
     public sealed class ApplicationAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class IntentFilterAttribute(string[] actions) : Attribute
+    public sealed class IntentFilterAttribute : Attribute
     {
-        public string[] Actions { get; } = actions;
+        public IntentFilterAttribute(string[] actions) { }
         public string[]? Categories { get; set; }
         public string? DataScheme { get; set; }
     }

@@ -24,6 +24,7 @@ public record Alert(string Title, string Message, string Accept, string Cancel);
 
 public static class Phone
 {
+    const string DeviceAndroidId = "a1b2c3d4e5f60718";
     static UiLoop? _loop;
     static NetworkAccess _networkAccess = NetworkAccess.Internet;
 
@@ -41,7 +42,6 @@ public static class Phone
     public static List<Android.Content.Intent> StartedActivities { get; } = new();
     public static List<Uri> LaunchedUris { get; } = new();
     public static List<Alert> Alerts { get; } = new();
-    public static List<Exception> Crashes { get; } = new();
     public static string DataDirectory { get; } = Path.Combine(Path.GetTempPath(), $"standin-phone-{Environment.ProcessId}");
 
     internal static readonly ConcurrentDictionary<string, object?> PreferenceStore = new();
@@ -68,6 +68,7 @@ public static class Phone
             if (_loop != null) return;
             _loop = new UiLoop();
         }
+        AndroidId = DeviceAndroidId;
         Directory.CreateDirectory(DataDirectory);
         DispatcherProvider.SetCurrent(new UiDispatcherProvider());
         Install(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => OnMainThread), (Action<Action>)(a => _loop.Post(_ => a(), null)));
@@ -94,8 +95,7 @@ public static class Phone
         StartedActivities.Clear();
         LaunchedUris.Clear();
         Alerts.Clear();
-        Crashes.Clear();
-        AndroidId = "a1b2c3d4e5f60718";
+        AndroidId = DeviceAndroidId;
         IgnoringBatteryOptimizations = false;
         Location = null;
         NextPickedFile = null;
@@ -214,7 +214,6 @@ public static class Phone
 
     internal static void Crash(Exception e)
     {
-        Crashes.Add(e);
         Console.Error.WriteLine($"[stand-in device] unhandled: {e}");
     }
 

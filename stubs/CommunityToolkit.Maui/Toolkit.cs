@@ -18,13 +18,9 @@ namespace CommunityToolkit.Maui
 
 namespace CommunityToolkit.Maui.Core
 {
-    public enum StatusBarStyle { Default, LightContent, DarkContent }
+    public enum StatusBarStyle { DarkContent }
 
-    public class PopupClosedEventArgs(object? result, bool wasDismissedByTappingOutsideOfPopup) : EventArgs
-    {
-        public object? Result { get; } = result;
-        public bool WasDismissedByTappingOutsideOfPopup { get; } = wasDismissedByTappingOutsideOfPopup;
-    }
+    public class PopupClosedEventArgs : EventArgs { }
 }
 
 namespace CommunityToolkit.Maui.Behaviors
@@ -59,7 +55,7 @@ namespace CommunityToolkit.Maui.Views
         public void Close(object? result = null)
         {
             if (!PopupExtensions.Open.Remove(this)) throw new ObjectDisposedException(GetType().Name, "The popup is not open.");
-            Closed?.Invoke(this, new PopupClosedEventArgs(result, false));
+            Closed?.Invoke(this, new PopupClosedEventArgs());
             _shown?.TrySetResult(result);
         }
 

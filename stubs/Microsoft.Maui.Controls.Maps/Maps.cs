@@ -23,7 +23,7 @@ namespace Microsoft.Maui.Maps
 
 namespace Microsoft.Maui.Controls.Maps
 {
-    public enum PinType { Generic, Place, SavedPin, SearchResult }
+    public enum PinType { Place }
 
     public class Pin : Element
     {

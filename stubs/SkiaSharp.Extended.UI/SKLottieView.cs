@@ -2,7 +2,7 @@
 // settings and draws nothing.
 namespace SkiaSharp.Extended.UI.Controls;
 
-public enum SKLottieRepeatMode { Restart, Reverse }
+public enum SKLottieRepeatMode { Reverse }
 
 public class SKLottieView : View
 {

@@ -46,14 +46,9 @@ public class Alert : ContentView
 
     public Alert() => Content = _label;
 
-    public string Text => _label.Text;
-
-    public string Type { get; private set; }
-
     public void Show(string text, string type)
     {
         _label.Text = text;
-        Type = type;
         BackgroundColor = type == "error" ? Color.FromArgb("#F8285A") : Color.FromArgb("#17C653");
         IsVisible = true;
     }
@@ -100,8 +95,6 @@ public class StatusBadge : ContentView
     public StatusBadge() => Content = _label;
 
     public object StatusValue { get => GetValue(StatusValueProperty); set => SetValue(StatusValueProperty, value); }
-
-    public string Text => _label.Text;
 
     private void Show(object value)
     {

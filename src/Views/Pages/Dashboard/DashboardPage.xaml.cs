@@ -1,4 +1,3 @@
-using APP_FENROTIA_SignalR.ViewModel.Dashboard;
 using APP_FENROTIA_SignalR.Views.Pages.Common;
 using APP_FENROTIA_SignalR.Views.Pages.Reclamation;
 
@@ -10,10 +9,9 @@ public partial class DashboardPage : BasePage
     /// <summary>Route of the home tab.</summary>
     public const string PageName = "//home";
 
-    public DashboardPage(DashboardViewModel viewModel)
+    public DashboardPage()
     {
         InitializeComponent();
-        BindingContext = viewModel;
     }
 
     private async void NewReclamation_Clicked(object sender, EventArgs e) => await Shell.Current.GoToAsync(nameof(ReclamationPage));
