@@ -203,8 +203,8 @@ public partial class App : Application
         _whatsappSignalRService.RegisterGlobalHandlers();
 
         // Fallback para Android: se app ficou em background por mais de X minutos, desloga
-        if (LoginEstaLogado &&
-            (DateTime.UtcNow - _backgroundSince!.Value) > TimeSpan.FromMinutes(_appSettings.LogoutAfterMinutes))
+        if (LoginEstaLogado && _backgroundSince.HasValue &&
+            (DateTime.UtcNow - _backgroundSince.Value) > TimeSpan.FromMinutes(_appSettings.LogoutAfterMinutes))
         {
             await ExecuteLogoutAsync();
             // The flag and timestamp are cleared after logout so that the next resume does not

@@ -117,7 +117,7 @@ public class ProfileTests
     [Fact]
     public void ALongSleepSignsOutAndClosesThePopups_AShortOneKeepsTheSession()
     {
-        Device.SignedIn();
+        var account = Device.SignedIn();
         Phone.Run(() => { _ = PopupManager.ShowAsync(new NotificationPopup(new Dictionary<string, object> { ["title"] = "Solde" })); });
         Phone.Stop(Device.Activity);
         Phone.Restart(Device.Activity);
@@ -136,5 +136,14 @@ public class ProfileTests
         // The app goes on after the logout: its logs still reach the server.
         for (int i = 0; i < 10; i++) Serilog.Log.Information("after logout {N}", i);
         Phone.WaitUntil(() => BackendStandIn.State.LogBatches.Any(b => b.Contains("after logout 0")));
+
+        // Left while signed out, the sign-in finishing in the background: nothing to compare, no logout.
+        Device.SignIn(account.Email, account.Password);
+        Phone.Stop(Device.Activity);
+        Device.WaitForScreen<Views.Pages.Dashboard.DashboardPage>();
+        Phone.Restart(Device.Activity);
+        Assert.IsType<Views.Pages.Dashboard.DashboardPage>(Phone.Screen);
+        Assert.True(App.LoginEstaLogado);
+        Assert.Empty(Phone.Crashes);
     }
 }

@@ -42,6 +42,7 @@ public static class Phone
     public static List<Android.Content.Intent> StartedActivities { get; } = new();
     public static List<Uri> LaunchedUris { get; } = new();
     public static List<Alert> Alerts { get; } = new();
+    public static List<Exception> Crashes { get; } = new();
     public static string DataDirectory { get; } = Path.Combine(Path.GetTempPath(), $"standin-phone-{Environment.ProcessId}");
 
     internal static readonly ConcurrentDictionary<string, object?> PreferenceStore = new();
@@ -95,6 +96,7 @@ public static class Phone
         StartedActivities.Clear();
         LaunchedUris.Clear();
         Alerts.Clear();
+        Crashes.Clear();
         AndroidId = DeviceAndroidId;
         IgnoringBatteryOptimizations = false;
         Location = null;
@@ -214,6 +216,7 @@ public static class Phone
 
     internal static void Crash(Exception e)
     {
+        Crashes.Add(e);
         Console.Error.WriteLine($"[stand-in device] unhandled: {e}");
     }
 
