@@ -9,6 +9,7 @@ using APP_FENROTIA_SignalR.Views.Pages.Authentication;
 using APP_FENROTIA_SignalR.Views.Pages.Authentication.Activation;
 using APP_FENROTIA_SignalR.Views.Pages.Dashboard;
 using CommunityToolkit.Maui.Views;
+using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Maui.Storage;
 using Xunit;
 
@@ -186,6 +187,27 @@ public class SignInTests
         Device.Browse(account.Email, account.Password);
         Device.WaitForScreen<DashboardPage>();
         Assert.Equal(account.Id.ToString(), App.IdUsuario);
+    }
+
+    /// <summary>A server that answers every request with the same 2xx body.</summary>
+    sealed class Answers(string body) : HttpMessageHandler, IHttpClientFactory
+    {
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken token) =>
+            Task.FromResult(new HttpResponseMessage(System.Net.HttpStatusCode.OK) { Content = new StringContent(body) });
+        public HttpClient CreateClient(string name) => new(this, false) { BaseAddress = new Uri("http://localhost/") };
+    }
+
+    [Fact]
+    public async Task ACodeOrReactivationAnsweredWithoutAMessageKeyOrBodyGivesAResponse()
+    {
+        foreach (var body in new[] { "{\"success\":true}", "" })
+        {
+            var answers = new Answers(body);
+            var validation = await new FENROTIAVehicleRepository(answers, NullLogger<FENROTIAVehicleRepository>.Instance).MyVehicleOTPValidationAsync("4000123412341234", 1234);
+            var reactivation = await new ReactivationRepository(answers, NullLogger<ReactivationRepository>.Instance).SubmitReactivationRequestAsync(new() { CardNumber = "4000123412341234" });
+            Assert.Equal(body != "", validation.Success);
+            Assert.Equal(body != "", reactivation.Success);
+        }
     }
 
     [Fact]

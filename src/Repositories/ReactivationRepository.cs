@@ -50,8 +50,8 @@ namespace APP_FENROTIA_SignalR.Repositories
                 // ✅ Translate the messageKey from API response
                 return new ApiResponse
                 {
-                    Success = result.Success,
-                    Message = AppResources.ResourceManager.GetString(result.MessageKey) ?? result.Message
+                    Success = result?.Success == true,
+                    Message = AppResources.ResourceManager.GetString(result?.MessageKey ?? string.Empty) ?? result?.Message
                 };
             }
 

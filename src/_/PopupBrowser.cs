@@ -148,6 +148,8 @@ public class PopupBrowser : IBrowser
             _popup.Closed += session.OnPopupClosed;
             webview.Navigating += session.OnNavigating;
 
+            // A cancel from the caller closes the pop-up, which reports UserCancel.
+            using var registration = cancellationToken.Register(() => Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(ClosePopup));
             // The result only comes from the handlers, whichever of a redirect or a close happens
             // first.
             await Microsoft.Maui.Controls.Shell.Current.ShowPopupAsync(_popup);

@@ -148,9 +148,9 @@ namespace APP_FENROTIA_SignalR.Data.Client
             }
             catch (Exception ex)
             {
-                // Any other exception, such as invalid JSON, is logged and rethrown; a null card
-                // fails at serialization or at this line.
-                _logger.LogError(ex.Message, card.Immatriculation);
+                // Any other exception, such as invalid JSON, is logged with the card's registration
+                // and rethrown.
+                _logger.LogError(ex, "{Error} {Immatriculation}", ex.Message, card?.Immatriculation);
                 throw;
             }
         }

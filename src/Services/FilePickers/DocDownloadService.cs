@@ -40,11 +40,8 @@ namespace APP_FENROTIA_SignalR.Services.FilePickers
 
             private async Task OpenImageFileAsync(FileResult fileResult, ReclamationViewModel ReclamationViewModel)
             {
-                // The stream is disposed when this method returns, but the image source's factory
-                // still returns that same stream when it is read later.
-                using var stream = await fileResult.OpenReadAsync();
-                
-                ReclamationViewModel.SelectedImage = ImageSource.FromStream(() => stream);
+                // The image source opens a fresh stream of the file each time it is read.
+                ReclamationViewModel.SelectedImage = ImageSource.FromStream(_ => fileResult.OpenReadAsync());
                 ReclamationViewModel.FileName = fileResult.FileName;
                 await ReclamationViewModel.ShowAlert(a.hi.닁늊(), a.hi.닁늈() + fileResult.FileName);
                 

@@ -52,7 +52,7 @@ namespace APP_FENROTIA_SignalR.Views.Pages.Profile
 
 			await AnimateTapAsync(sender);
 
-			if (_viewModel.EditProfileCommand.CanExecute(null))
+			if (_viewModel.ChangePasswordCommand.CanExecute(null))
 			{
 				await _viewModel.ChangePasswordCommand.ExecuteAsync(null);
 			}
@@ -95,7 +95,7 @@ namespace APP_FENROTIA_SignalR.Views.Pages.Profile
 
 			await AnimateTapAsync(sender);
 
-			if (_viewModel.EditProfileCommand.CanExecute(null))
+			if (_viewModel.LogoutCommand.CanExecute(null))
 			{
 				_viewModel.LogoutCommand.Execute(null);
 			}
