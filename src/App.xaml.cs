@@ -98,11 +98,11 @@ public partial class App : Application
 
             //Verificando se o LocalStorage do dispositivo está marcado como primeira vez que a 
             //aplicação está sendo executada.
-            if (_storageService.GetPreference(AppLocalStorage.UsuarioLogadoIsFirasTime, true))
+            if (_storageService.GetPreference(AppLocalStorage.UsuarioLogadoIsFirstTime, true))
             {
                 // The flag is cleared before the onboarding page is shown, so onboarding appears
                 // only on the first launch.
-                _storageService.SavePreference(AppLocalStorage.UsuarioLogadoIsFirasTime, false);
+                _storageService.SavePreference(AppLocalStorage.UsuarioLogadoIsFirstTime, false);
                 MainPage = new OnBoardingPage();
             }
             else

@@ -30,14 +30,14 @@ namespace APP_FENROTIA_SignalR
             try
             {
                 // Used to capitalise the first letter of the first and last name before sending.
-                var content = new FirstLetterUpperConverter();
+                var firstLetterUpper = new FirstLetterUpperConverter();
 
                 // Property names here are the JSON field names the server receives, so renaming
                 // them changes the request.
                 var requestData = new
                 {
-                    name = content.Convert(model.Prenom, typeof(string),null, System.Globalization.CultureInfo.CurrentCulture)?.ToString(),
-                    lastName = content.Convert(model.Nom, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture)?.ToString(),
+                    name = firstLetterUpper.Convert(model.Prenom, typeof(string),null, System.Globalization.CultureInfo.CurrentCulture)?.ToString(),
+                    lastName = firstLetterUpper.Convert(model.Nom, typeof(string), null, System.Globalization.CultureInfo.CurrentCulture)?.ToString(),
                     email = model.Email,
                     phone = model.Phone,
                     cardNumber = model.CardNumber,
@@ -57,12 +57,12 @@ namespace APP_FENROTIA_SignalR
 
                 if (response!=null && response.StatusCode == HttpStatusCode.BadRequest)
                 {
-                    var content1 = await response.Content.ReadAsStringAsync();
+                    var content = await response.Content.ReadAsStringAsync();
                     // Only bodies starting with this prefix are parsed as validation errors; any
                     // other 400 body is reported as invalid card data.
-                    if (content1.StartsWith(Token.ValidationError))
+                    if (content.StartsWith(Token.ValidationError))
                     {
-                        var errorResponse = JsonConvert.DeserializeObject<ValidationErrorResponse>(content1);
+                        var errorResponse = JsonConvert.DeserializeObject<ValidationErrorResponse>(content);
 
                         // When the errors object is missing, the message stays the generic server
                         // error.

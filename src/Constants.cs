@@ -39,7 +39,7 @@ public static class AppLocalStorage
 {
     public const string UsuarioLogadoFirstTime = "UsuarioLogadoFirstTime";
     public const string UsuarioLogadoFirstTime_Default = "true";
-    public const string UsuarioLogadoIsFirasTime = "UsuarioLogadoIsFirstTime";
+    public const string UsuarioLogadoIsFirstTime = "UsuarioLogadoIsFirstTime";
     public const string RequestInProgress = "RequestInProgress";
     public const string AppBlocked = "AppBlocked";
     public const string AccessToken = "access_token";

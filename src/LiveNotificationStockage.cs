@@ -13,21 +13,21 @@ namespace APP_FENROTIA_SignalR
         readonly HubConnection _connection;
         readonly NotificationsViewModel _viewModel;
 
-        public LiveNotificationStockage(NotificationsViewModel c, string e)
+        public LiveNotificationStockage(NotificationsViewModel viewModel, string hubPath)
         {
-            _viewModel = c;
+            _viewModel = viewModel;
             _connection = new HubConnectionBuilder()
-                .WithUrl(AppResources.BaseAddress + e)
+                .WithUrl(AppResources.BaseAddress + hubPath)
                 .Build();
 
             // A notification added on the server (its id and title) goes to the top of the view
             // model's list, on the main thread.
-            _connection.On<string, string>(AppResources.NotificationAddedMethod, new Action<string, string>((s, s1) => {
+            _connection.On<string, string>(AppResources.NotificationAddedMethod, (id, title) => {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    _viewModel.AddNotification(s, s1);
+                    _viewModel.AddNotification(id, title);
                 });
-            }));
+            });
 
             // The constructor cannot await, so a failure after all retries is only logged here and
             // never reaches the caller.
@@ -132,7 +132,7 @@ namespace APP_FENROTIA_SignalR
             }
             catch (Exception e)
             {
-                Console.WriteLine($"❌ EResponseError registering handler for {methodName} : {e.Message}");
+                Console.WriteLine($"❌ Error registering handler for {methodName} : {e.Message}");
                 throw;
             }
         }

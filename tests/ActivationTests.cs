@@ -26,7 +26,7 @@ public class ActivationTests
     {
         (NotificationPermissions.UserAnswer, NotificationPermissions.Status, Token.Value) = (answer, AuthorizationStatus.NotDetermined, "");
         Device.Install();
-        Prefs.Set(AppLocalStorage.UsuarioLogadoIsFirasTime, false);
+        Prefs.Set(AppLocalStorage.UsuarioLogadoIsFirstTime, false);
         Device.Launch();
         return Device.WaitForScreen<WelcomePage>();
     }

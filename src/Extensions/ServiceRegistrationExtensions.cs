@@ -26,7 +26,7 @@ namespace APP_FENROTIA_SignalR.Extensions
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.AccountRecovery.ChangePasswordPage>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.AccountRecovery.OTPVerificationPage>()
                 .AddTransient<APP_FENROTIA_SignalR.Views.Pages.AccountRecovery.ForgetPasswordPage>()
-                .AddTransient<IdentityModel.OidcClient.Browser.IBrowser, 닉.PopupBrowser>()
+                .AddTransient<IdentityModel.OidcClient.Browser.IBrowser, APP_FENROTIA_SignalR.Views.Popups.PopupBrowser>()
                 .AddSingleton<SecureStorageHelper>()
                 .AddTransient<PinPopup>()
                 .AddTransient<OtpPopup>()
@@ -149,7 +149,7 @@ namespace APP_FENROTIA_SignalR.Extensions
             Log.Logger = new LoggerConfiguration()
                 .ReadFrom.Configuration(configuration)
                 .WriteTo.Sink(new BatchingLogEventSink(services.BuildServiceProvider(), sinkCapacity, sinkPeriod), level)
-                .WriteTo.File(Path.Combine(logDirectory, a.hi.뉱늯()), Serilog.Events.LogEventLevel.Verbose, a.hi.뉱닏(), formatProvider: null, 1073741824, levelSwitch: null, false, false, null, Serilog.RollingInterval.Day, false, 31, null, null)
+                .WriteTo.File(Path.Combine(logDirectory, a.hi.뉱늯()), outputTemplate: a.hi.뉱닏(), rollingInterval: Serilog.RollingInterval.Day)
                 .CreateLogger();
 
             // Default providers are cleared so Microsoft.Extensions.Logging output goes only
@@ -170,7 +170,7 @@ namespace APP_FENROTIA_SignalR.Extensions
                 Scope = oidcConfiguration.Scope,
                 RedirectUri = oidcConfiguration.RedirectUri,
                 PostLogoutRedirectUri = oidcConfiguration.PostLogoutRedirectUri,
-                Browser = new 닉.PopupBrowser(),
+                Browser = new APP_FENROTIA_SignalR.Views.Popups.PopupBrowser(),
             }));
         }
 

@@ -38,20 +38,20 @@ namespace APP_FENROTIA_SignalR.Services.FilePickers
                 }
             }
 
-            private async Task OpenImageFileAsync(FileResult fileResult, ReclamationViewModel ReclamationViewModel)
+            private async Task OpenImageFileAsync(FileResult fileResult, ReclamationViewModel viewModel)
             {
                 // The image source opens a fresh stream of the file each time it is read.
-                ReclamationViewModel.SelectedImage = ImageSource.FromStream(_ => fileResult.OpenReadAsync());
-                ReclamationViewModel.FileName = fileResult.FileName;
-                await ReclamationViewModel.ShowAlert(a.hi.닁늊(), a.hi.닁늈() + fileResult.FileName);
+                viewModel.SelectedImage = ImageSource.FromStream(_ => fileResult.OpenReadAsync());
+                viewModel.FileName = fileResult.FileName;
+                await viewModel.ShowAlert(a.hi.닁늊(), a.hi.닁늈() + fileResult.FileName);
                 
             }
-            private void OpenPdfFile(FileResult fileResult, ReclamationViewModel ReclamationViewModel)
+            private void OpenPdfFile(FileResult fileResult, ReclamationViewModel viewModel)
             {
-                ReclamationViewModel.SelectedImage = null;
-                ReclamationViewModel.FileName = fileResult.FileName;
+                viewModel.SelectedImage = null;
+                viewModel.FileName = fileResult.FileName;
                 // Not awaited, so this method ends before the alert is closed.
-                ReclamationViewModel.ShowAlert(a.hi.뉱늎(), a.hi.뉱늝() + fileResult.FileName);
+                viewModel.ShowAlert(a.hi.뉱늎(), a.hi.뉱늝() + fileResult.FileName);
             }
         }
     }

@@ -1,7 +1,7 @@
 using CommunityToolkit.Maui.Views;
 using IdentityModel.OidcClient.Browser;
 
-namespace 닉;
+namespace APP_FENROTIA_SignalR.Views.Popups;
 
 public class PopupBrowser : IBrowser
 {
@@ -124,7 +124,7 @@ public class PopupBrowser : IBrowser
                 Margin = 5,
                 Content = layout,
                 BorderColor = Microsoft.Maui.Graphics.Colors.AliceBlue,
-                CornerRadius = Convert.ToSingle(16),
+                CornerRadius = 16,
                 Padding = 5, // spacing inside
                 HasShadow = false,
                 BackgroundColor = Microsoft.Maui.Graphics.Colors.White,
@@ -154,9 +154,7 @@ public class PopupBrowser : IBrowser
             // first.
             await Microsoft.Maui.Controls.Shell.Current.ShowPopupAsync(_popup);
 
-            var result = await session.Completion.Task;
-
-            return result;
+            return await session.Completion.Task;
         }
         catch (Exception ex)
         {
