@@ -16,8 +16,7 @@ namespace APP_FENROTIA_SignalR.Converters
 		{
             if (value is bool isSelected)
             {
-                double width = isSelected ? SelectedWidth : NotSelectedWidth;
-                return width;
+                return isSelected ? SelectedWidth : NotSelectedWidth;
             }
             // Null or non-bool values fall back to the unselected width.
             return NotSelectedWidth;

@@ -37,12 +37,10 @@ namespace APP_FENROTIA_SignalR.Repositories
                 var json = await response.Content.ReadAsStringAsync();
                 // Case-insensitive matching lets camelCase JSON fill PascalCase DTO properties;
                 // without it, those properties would stay at their defaults.
-                var result = JsonSerializer.Deserialize<StationResponseDto>(json, new JsonSerializerOptions
+                return JsonSerializer.Deserialize<StationResponseDto>(json, new JsonSerializerOptions
                 {
                     PropertyNameCaseInsensitive = true
                 });
-
-                return result;
             }
             catch (Exception ex)
             {

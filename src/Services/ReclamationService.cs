@@ -64,7 +64,7 @@ public class ReclamationService : IReclamationService
     {
         try
         {
-            var response = await _httpClient.GetAsync($"Reclamation");
+            var response = await _httpClient.GetAsync("Reclamation");
             if (response.IsSuccessStatusCode)
             {
 
@@ -72,20 +72,20 @@ public class ReclamationService : IReclamationService
                 var result = Newtonsoft.Json.JsonConvert.DeserializeObject<ObservableCollection<ReclamationModel>>(content);
                 if (result == null)
                 {
-                    _logger.LogError($"{"❌ Nothing came when loading Reclamation page"}");
+                    _logger.LogError("❌ Nothing came when loading Reclamation page");
                     return new ObservableCollection<ReclamationModel>();
                 }
                 return new ObservableCollection<ReclamationModel>(result.OrderByDescending(r => r.CreatedAt));
             }
             else
             {
-                _logger.LogError($"{"❌ Failed to retrieve Reclamation page: "}{response.ReasonPhrase}");
+                _logger.LogError($"❌ Failed to retrieve Reclamation page: {response.ReasonPhrase}");
             }
             return new ObservableCollection<ReclamationModel>();
         }
         catch (Exception ex)
         {
-            _logger.LogError($"{"❌ Failed to retrieve Reclamation page: "}{ex.Message}");
+            _logger.LogError($"❌ Failed to retrieve Reclamation page: {ex.Message}");
             return new ObservableCollection<ReclamationModel>();
         }
     }
@@ -98,7 +98,7 @@ public class ReclamationService : IReclamationService
             // missing and nothing is sent.
             if (string.IsNullOrWhiteSpace(contact.Title) || string.IsNullOrWhiteSpace(contact.Description))
             {
-                _logger.LogError($"{"❌ Tous les champs sont obligatoires !"}");
+                _logger.LogError("❌ Tous les champs sont obligatoires !");
                 return false;
             }
 
@@ -128,7 +128,7 @@ public class ReclamationService : IReclamationService
             }
 
             // Success means any 2xx status; the response body is not read.
-            var response = await _httpClient.PostAsync($"Reclamation", form);
+            var response = await _httpClient.PostAsync("Reclamation", form);
             if (response.IsSuccessStatusCode)
             {
 
@@ -136,13 +136,13 @@ public class ReclamationService : IReclamationService
             }
             else
             {
-                _logger.LogError($"{"❌ Failed to create Reclamation. Détail: "}{response.ReasonPhrase}");
+                _logger.LogError($"❌ Failed to create Reclamation. Détail: {response.ReasonPhrase}");
                 return false;
             }
         }
         catch (Exception ex)
         {
-            _logger.LogError($"{"❌ Failed to create Reclamation. Détail: "}{ex.Message}");
+            _logger.LogError($"❌ Failed to create Reclamation. Détail: {ex.Message}");
             return false;
         }
     }

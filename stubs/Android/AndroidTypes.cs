@@ -23,7 +23,7 @@ namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { }
+    public enum BuildVersionCodes { M = 23 }
 
     public static class Build
     {

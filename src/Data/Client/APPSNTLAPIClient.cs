@@ -239,8 +239,7 @@ namespace APP_FENROTIA_SignalR.Data.Client
                 StringContent content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, a.hi.닁늬());
                 _logger.LogInformation(a.hi.닍뉔(), a.hi.닍뉱());
                 var response = await _httpClient.PostAsync(a.hi.닍뉱(), content);
-                var result = response;
-                if (result.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
                     _logger.LogInformation(a.hi.닍닁());
                     return new OperationResult
@@ -251,10 +250,10 @@ namespace APP_FENROTIA_SignalR.Data.Client
                 }
                 else
                 {
-                    var errorContent = await result.Content.ReadAsStringAsync();
+                    var errorContent = await response.Content.ReadAsStringAsync();
                     // Status code and body are logged, but the caller receives only a fixed
                     // failure message, not the server text.
-                    _logger.LogWarning(a.hi.닍뉦(), result.StatusCode, errorContent);
+                    _logger.LogWarning(a.hi.닍뉦(), response.StatusCode, errorContent);
                     return new OperationResult
                     {
                         IsSuccessful = false,

@@ -43,7 +43,7 @@ namespace APP_FENROTIA_SignalR.Data.Client
         /// - ILogger
         /// - IOptions of Settings
         /// </summary>
-        public APPSNTLClient(ILogger<APPSNTLClient> logger, HttpClient httpClient, IOptions<Settings> settings) : base()
+        public APPSNTLClient(ILogger<APPSNTLClient> logger, HttpClient httpClient, IOptions<Settings> settings)
         {
             _logger = logger;
             _httpClient = httpClient;
@@ -136,8 +136,7 @@ namespace APP_FENROTIA_SignalR.Data.Client
                 response.EnsureSuccessStatusCode();
                 // A body of "null" also yields null, so callers cannot tell an empty reply from an
                 // HTTP failure.
-                var transaction = await response.Content.ReadFromJsonAsync<Models.TransactionModel>();
-                return transaction;
+                return await response.Content.ReadFromJsonAsync<Models.TransactionModel>();
             }
             catch (System.Net.Http.HttpRequestException ex)
             {

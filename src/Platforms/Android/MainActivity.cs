@@ -38,7 +38,7 @@ public class MainActivity : MauiAppCompatActivity
     {
         // The battery-optimization exemption request exists only from API level 23, so older
         // devices skip it.
-        if ((int)Build.VERSION.SdkInt >= 23)
+        if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
         {
             Intent permissionIntent = new Intent();
             string? packageName = PackageName;

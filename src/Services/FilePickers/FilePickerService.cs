@@ -32,8 +32,7 @@ namespace APP_FENROTIA_SignalR.Services.FilePickers
                 };
 
                 // Returns null when the user cancels the picker.
-                var result = await FilePicker.Default.PickAsync(pickOptions);
-                return result;
+                return await FilePicker.Default.PickAsync(pickOptions);
             }
         }
     }

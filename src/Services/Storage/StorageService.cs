@@ -95,7 +95,7 @@ public class StorageService : IStorageService
         }
         catch (Exception ex)
         {
-            Console.WriteLine($"{"⚠️ SecureStorage not available correctly: "}{ex.Message}");
+            Console.WriteLine($"⚠️ SecureStorage not available correctly: {ex.Message}");
             return null;
         }
     }
@@ -152,7 +152,7 @@ public class StorageService : IStorageService
         }
         catch (Exception ex)
         {
-            Console.WriteLine($"{"⚠️ SecureStorage not available correctly: "}{ex.Message}");
+            Console.WriteLine($"⚠️ SecureStorage not available correctly: {ex.Message}");
             return default;
         }
     }

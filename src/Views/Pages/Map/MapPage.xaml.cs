@@ -11,7 +11,7 @@ namespace APP_FENROTIA_SignalR.Views.Pages.Map;
 public partial class MapPage : ContentPage
 {
 	private readonly MapViewModel _viewModel;
-	private Location? _selectedLocation;  // <-- DÉCLARATION DE LA VARIABLE ICI
+	private Location? _selectedLocation;
 
 	public MapPage(MapViewModel viewModel)
 	{

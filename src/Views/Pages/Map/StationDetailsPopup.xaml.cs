@@ -34,9 +34,8 @@ public partial class StationDetailsPopup : Popup
             {
                 await Launcher.Default.OpenAsync(uri);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                _ = ex;
                 // The alert is skipped when there is no main page to show it on.
                 if (Application.Current?.MainPage != null)
                 {

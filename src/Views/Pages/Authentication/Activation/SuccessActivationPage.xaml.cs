@@ -52,9 +52,8 @@ public partial class SuccessActivationPage : ContentPage
                 Application.Current.MainPage = new UnauthenticatedShell();
 
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            _ = ex;
             // Any failure keeps the user on this page and shows a generic alert.
             await DisplayAlert(APP_FENROTIA_SignalR.Resources.Strings.AppResources.Error, APP_FENROTIA_SignalR.Resources.Strings.AppResources.InternalError, APP_FENROTIA_SignalR.Resources.Strings.AppResources.ok);
         }
